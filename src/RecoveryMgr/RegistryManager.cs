@@ -28,7 +28,7 @@ namespace RecoveryMgr
                     {
                         regSubKey = RegOldSubKey_x64;
                     }
-                    using (RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(regSubKey, true))
+                    using (RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(regSubKey, false))
                     {
                         if (registryKey != null)
                         {
@@ -62,7 +62,7 @@ namespace RecoveryMgr
                     {
                         regSubKey = RegSubKey_x64;
                     }
-                    using (RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(regSubKey, true))
+                    using (RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(regSubKey, false))
                     {
                         if (registryKey != null)
                         {
