@@ -32,8 +32,7 @@ namespace RecoveryMgr
                     {
                         if (registryKey != null)
                         {
-                            object value = null;
-                            value = registryKey.GetValue(RegKey);
+                            object value = registryKey.GetValue(RegKey);
 
                             if (value != null)
                             {
@@ -66,8 +65,7 @@ namespace RecoveryMgr
                     {
                         if (registryKey != null)
                         {
-                            object value = null;
-                            value = registryKey.GetValue(RegKey);
+                            object value = registryKey.GetValue(RegKey);
 
                             if (value != null)
                             {
