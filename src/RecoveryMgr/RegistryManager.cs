@@ -94,18 +94,18 @@ namespace RecoveryMgr
                 if (valueString.StartsWith("\""))
                 {
                     //quote only search
-                    int firstQuoteIndex = valueString.IndexOf("\"", 1);
-                    if (firstQuoteIndex == -1)
+                    int closingQuoteIndex = valueString.IndexOf("\"", 1);
+                    if (closingQuoteIndex == -1)
                     {
                         fileName = "";
                         arguments = "";
                         return;
                     }
-                    fileName = valueString.Substring(0, firstQuoteIndex + 1);
+                    fileName = valueString.Substring(0, closingQuoteIndex + 1);
                     fileName = fileName.Trim('\"');
-                    if (valueString.Length > firstQuoteIndex + 1)
+                    if (valueString.Length > closingQuoteIndex + 1)
                     {
-                        arguments = valueString.Substring(firstQuoteIndex + 1);
+                        arguments = valueString.Substring(closingQuoteIndex + 1);
                         arguments = arguments.Trim();
                     }
 
